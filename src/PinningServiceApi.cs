@@ -120,6 +120,7 @@ namespace Intel.Calnotor.Pinning
                 listOfPinnedFileDirInfo = new NativePinnedFileDirInfo[50],
             };
             var files = new List<PinFile>();
+            var pathBuffer = new StringBuilder(MaxPathLength);
             // The volume is the hint by which OpenFileById finds each file id.
             IntPtr volume = NativeKernel32.CreateFileW(info.VolumeName + Path.DirectorySeparatorChar, 0, NativeKernel32.FileShareReadWrite, IntPtr.Zero,
                 NativeKernel32.OpenExisting, NativeKernel32.FileFlagBackupSemantics, IntPtr.Zero);
@@ -132,7 +133,7 @@ namespace Intel.Calnotor.Pinning
                     ret = NativeServiceApi.CalnotorGetPinnedFilesDirectories(ref list);
                     if (ret != NativeCalnotorRetCode.MoreData && !Succeeded(ret, nameof(NativeServiceApi.CalnotorGetPinnedFilesDirectories)))
                         return null;
-                    files.AddRange(list.listOfPinnedFileDirInfo.Where(entry => entry.FileId != 0).Select(entry => ToPinFile(entry, volume)));
+                    files.AddRange(list.listOfPinnedFileDirInfo.Where(entry => entry.FileId != 0).Select(entry => ToPinFile(entry, volume, pathBuffer)));
                 } while (ret == NativeCalnotorRetCode.MoreData);
             }
             finally
@@ -272,7 +273,8 @@ namespace Intel.Calnotor.Pinning
         /// <summary>
         /// Makes the PinFile of a pinned file id, with the path that the id resolves to on the volume.
         /// </summary>
-        private static PinFile ToPinFile(NativePinnedFileDirInfo entry, IntPtr volume)
+        /// <param name="pathBuffer">The buffer that GetFinalPathNameByHandleW writes the path into.</param>
+        private static PinFile ToPinFile(NativePinnedFileDirInfo entry, IntPtr volume, StringBuilder pathBuffer)
         {
             var descriptor = new FileIdDescriptor
             {
@@ -284,9 +286,8 @@ namespace Intel.Calnotor.Pinning
             IntPtr file = NativeKernel32.OpenFileById(volume, ref descriptor, 0, NativeKernel32.FileShareReadWrite, IntPtr.Zero, NativeKernel32.FileFlagBackupSemantics);
             if (file != NativeKernel32.InvalidHandleValue)
             {
-                var buffer = new StringBuilder(MaxPathLength);
-                if (NativeKernel32.GetFinalPathNameByHandleW(file, buffer, (UInt32)buffer.Capacity, 0) != 0)
-                    path = buffer.ToString();
+                if (NativeKernel32.GetFinalPathNameByHandleW(file, pathBuffer, (UInt32)pathBuffer.Capacity, 0) != 0)
+                    path = pathBuffer.ToString();
                 NativeKernel32.CloseHandle(file);
             }
             return new PinFile
