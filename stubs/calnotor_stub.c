@@ -73,6 +73,12 @@ static size_t Length16(const wchar16 *text)
     return n;
 }
 
+/* Converts a UTF-16 path to UTF-8; 0 when there is none or it does not convert. */
+static int ToUtf8(const wchar16 *path, char *utf8, size_t size)
+{
+    return path && Convert("UTF-8", "UTF-16LE", path, (Length16(path) + 1) * 2, utf8, size) > 0;
+}
+
 static uint64_t Clusters(uint64_t bytes) { return (bytes + CLUSTER_SIZE - 1) / CLUSTER_SIZE; }
 
 /* Resolves a UTF-16 path that exists on the volume; 0 for any other. */
@@ -80,8 +86,7 @@ static int OnVolume(const wchar16 *path, char *real, struct stat *st)
 {
     char utf8[PATH_MAX * 3];
     struct stat volume;
-    return path && Convert("UTF-8", "UTF-16LE", path, (Length16(path) + 1) * 2, utf8, sizeof utf8) > 0
-        && realpath(utf8, real) && strncmp(real, VOLUME "/", strlen(VOLUME "/")) == 0
+    return ToUtf8(path, utf8, sizeof utf8) && realpath(utf8, real) && strncmp(real, VOLUME "/", strlen(VOLUME "/")) == 0
         && stat(real, st) == 0 && stat(VOLUME, &volume) == 0 && st->st_dev == volume.st_dev;
 }
 
@@ -145,20 +150,18 @@ static int32_t StatusOfPath(FilePinStatus *item, const char *real, const struct 
     return Success;
 }
 
-/* Runs an action on each path of the list and writes its PathError; counts the paths it did. */
+/* Runs an action on each path of the list and writes its PathError; counts into *done (from 0) the paths it did. */
 static int32_t ForEachPath(DataList list, int32_t (*action)(FilePinStatus *, const char *, const struct stat *), uint32_t *done)
 {
     FilePinStatus *items = list.Data;
-    int failed = 0;
     if (list.N == 0 || !items) return InvalidParameter;
     for (uint32_t i = 0; i < list.N; i++) {
         char real[PATH_MAX];
         struct stat st;
         items[i].PathError = OnVolume(items[i].Path, real, &st) ? action(&items[i], real, &st) : FileNotFound;
-        failed |= items[i].PathError != Success;
         *done += items[i].PathError == Success;
     }
-    return failed ? IndividualFileError : Success;
+    return *done == list.N ? Success : IndividualFileError;
 }
 
 int32_t CalnotorHardPinFilesDirectories(DataList list)
@@ -344,8 +347,7 @@ void *CreateFileW(const wchar16 *name, uint32_t access, uint32_t share, void *se
                   uint32_t flags, void *template)
 {
     char utf8[PATH_MAX * 3];
-    return name && Convert("UTF-8", "UTF-16LE", name, (Length16(name) + 1) * 2, utf8, sizeof utf8) > 0
-        ? OpenHandle(utf8) : INVALID_HANDLE_VALUE;
+    return ToUtf8(name, utf8, sizeof utf8) ? OpenHandle(utf8) : INVALID_HANDLE_VALUE;
 }
 
 static ino_t wantedFileId;
