@@ -13,6 +13,7 @@ namespace Intel.Calnotor.Pinning
         /// </summary>
         /// <param name="lastPinOperationId">The id of the last pin operation that was completed successfully.</param>
         /// <param name="result">The code returned by the pin operation.</param>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void PinEventCallback(UInt64 lastPinOperationId, NativeCalnotorRetCode result);
 
         /// <summary>
