@@ -152,8 +152,7 @@ namespace Intel.Calnotor.Pinning
             do
             {
                 // After MoreData, N holds the number of pinned applications: ask again with room for them all.
-                UInt32 capacity = list.N;
-                list.Data = Marshal.AllocHGlobal(size * (Int32)capacity);
+                list.Data = Marshal.AllocHGlobal(size * (Int32)list.N);
                 try
                 {
                     ret = NativeServiceApi.CalnotorGetPinnedApplications(ref list);
