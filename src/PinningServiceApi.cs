@@ -207,7 +207,7 @@ namespace Intel.Calnotor.Pinning
                 case NativeCalnotorRetCode.TmpFileCreationError:
                     return PinError.InternalError;
                 default:
-                    return (PinError)Enum.Parse(typeof(PinError), code.ToString());
+                    return Enum.Parse<PinError>(code.ToString());
             }
         }
 
